@@ -1,0 +1,16 @@
+using Assets.Scripts.Entities;
+using UnityEngine;
+
+namespace Assets.Scripts.Logic
+{
+	public class SpawnPoint : MonoBehaviour
+	{
+		public Snake.Directions StartDirection;
+
+        private void OnDrawGizmos()
+        {
+            Gizmos.color = Color.yellow;
+            Gizmos.DrawWireSphere(transform.position, GameFieldSettings.Instance.CellWidth * .4f);
+        }
+	}
+}
