@@ -352,7 +352,7 @@ namespace Assets.Scripts.Logic
                             .Delay(DialogBoxVisibilityDelay)
                             .Add(() =>
                             {
-                                if (Snake.Instance.Type == Snake.SnakeType.Classic)
+                                if (Snake.Instance.Type == Snake.SnakeType.Original)
                                 {
                                     Snake.Instance.MoveRight();
                                 }

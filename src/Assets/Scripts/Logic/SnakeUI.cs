@@ -134,15 +134,15 @@ namespace Assets.Scripts.Logic
                 cell.NumberOfSnakeBodies > 0 && !snake.CanElevate)
             {
                 cellUi.State = cellUi.Direction == snake.Direction
-                    ? CellUI.CellStates.SelectedWall
-                    : CellUI.CellStates.Wall;
+                    ? CellUI.CellStates.NotAccessibleSelected
+                    : CellUI.CellStates.NotAccessible;
                 cellUi.Color = _warningColor;
             }
             else
             {
                 cellUi.State = cellUi.Direction == snake.Direction && _state == States.Active
                     ? CellUI.CellStates.Selected
-                    : CellUI.CellStates.Walkable;
+                    : CellUI.CellStates.Passable;
                 cellUi.Color = _defaultColor;
             }
 

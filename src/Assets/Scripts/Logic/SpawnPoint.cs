@@ -1,4 +1,3 @@
-using Assets.Scripts.Entities;
 using UnityEngine;
 
 namespace Assets.Scripts.Logic

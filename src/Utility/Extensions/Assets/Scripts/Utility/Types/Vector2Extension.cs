@@ -8,5 +8,10 @@ namespace Assets.Scripts.Utility.Types
         {
             return new Vector2(Mathf.Round(value.x), Mathf.Round(value.y));
         }
+
+        public static Vector3 Round(this Vector3 value)
+        {
+            return new Vector3(Mathf.Round(value.x), Mathf.Round(value.y), Mathf.Round(value.z));
+        }
     }
 }
