@@ -87,7 +87,7 @@ namespace Example
             scene.Camera = Make<Camera>("Main Camera", root);
             scene.Camera.gameObject.tag = "MainCamera";
             scene.Camera.transform.position = new Vector3(0, 0, -10);
-            Set(Add<ShakeIt>(scene.Camera), "_strength", 2f, "_duration", 0.5f, "_frequency", 10f);
+            Set(Add<ShakeIt>(scene.Camera), "_strength", 4f, "_duration", 0.5f, "_frequency", 10f);
 
             scene.Fields = layout.Select((rows, k) => scene.BuildField(rows, k, settings)).ToArray();
             foreach (var cell in scene.Cells.Where(c => c.name.EndsWith(">")))
@@ -258,7 +258,7 @@ namespace Example
         }
 
         /// <summary>Sets serialized fields, private ones too, by name, as the loader does.</summary>
-        private static T Set<T>(T target, params object[] namesAndValues)
+        public static T Set<T>(T target, params object[] namesAndValues)
         {
             for (var n = 0; n < namesAndValues.Length; n += 2)
             {
