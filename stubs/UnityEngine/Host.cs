@@ -65,6 +65,8 @@ namespace UnityEngine
             Time.time = Time.realtimeSinceStartup = Time.deltaTime = _fixedTime = 0;
             Time.frameCount = 0;
             Time.timeScale = 1;
+            Time.fixedDeltaTime = 0.02f;
+            Application.platform = RuntimePlatform.LinuxPlayer;
             Input.Axes.Clear();
             Input.MouseButtons.Clear();
             Input.touches = new Touch[0];
