@@ -125,9 +125,10 @@ namespace Example
             var box601 = scene.Cells.FirstOrDefault(c => c.name.EndsWith("B")) ?? scene.Cells.First();
             scene.ExclamationPoint.transform.position = box601.transform.position + new Vector3(0, settings.CellHeight, 0);
 
-            scene.RubyText = Make<Text>("RubyCounter", root);
+            var rubyCounter = Make<RubyCounter>("RubyCounter", root);
+            scene.RubyText = Make<Text>("Rubies", rubyCounter.gameObject);
             scene.RubyText.text = "0";
-            Add<RubyCounter>(scene.RubyText).Texts = new[] { scene.RubyText };
+            rubyCounter.Texts = new[] { scene.RubyText };
             scene.BlendSpot = Make<BlendSpot>("BlendSpot", root);
             scene.BlendSpot.BlendImage = Make<RawImage>("BlendImage", scene.BlendSpot.gameObject);
             scene.BlendSpot.Sphere = new GameObject("Sphere").transform;
