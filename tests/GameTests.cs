@@ -89,6 +89,7 @@ namespace Tests
             game.Run(0.2f);
             Assert.Equal(game.Scene.Cell('S'), game.Cell);
             Assert.Equal(0, game.Scene.Cell(0, 1, 0).NumberOfSnakeBodies);
+            Assert.Single(game.Sounds, "Forest");
             Assert.True(game.Play(() => game.Cell == game.Scene.Cell(0, 1, 0), seconds: 0.4f));
         }
 

@@ -161,7 +161,9 @@ namespace Tests
             Assert.Equal((true, true), (core.GoldAchieved, core.SilverAchieved));
             core.SnakeIsKo();
             Assert.Equal("1", game.Scene.RubyText.text);
+            var effects = Object.FindObjectsOfType<Assets.Scripts.Effects.RubyEffect>().Length;
             core.Collected(bush);
+            Assert.Equal(effects, Object.FindObjectsOfType<Assets.Scripts.Effects.RubyEffect>().Length);
             core.GameFinished();
             Assert.Equal((false, true), (core.GoldAchieved, core.SilverAchieved));
             Assert.Equal(Snake.Directions.Up, Object.FindObjectOfType<SpawnPoint>().StartDirection);
