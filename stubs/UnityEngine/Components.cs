@@ -109,11 +109,8 @@ namespace UnityEngine
         /// <summary>Stand-in only: the last label drawn.</summary>
         public static string LastLabel { get; private set; }
 
-        public static Rect LastLabelRect { get; private set; }
-
         public static void Label(Rect position, string text)
         {
-            LastLabelRect = position;
             LastLabel = text;
         }
     }

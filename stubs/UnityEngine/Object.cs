@@ -368,13 +368,7 @@ namespace UnityEngine
             set => localPosition = _parent == null ? value : value - _parent.position;
         }
 
-        public Transform parent
-        {
-            get => _parent;
-            set => SetParent(value);
-        }
-
-        public int childCount => Children.Count;
+        public Transform parent => _parent;
 
         public Transform GetChild(int index)
         {
