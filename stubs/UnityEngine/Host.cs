@@ -37,7 +37,7 @@ namespace UnityEngine
             }
             Send("LateUpdate");
             foreach (var camera in Object.FindObjectsOfType<Camera>().Where(c => c.enabled))
-                foreach (var mb in Live(camera.gameObject).Where(m => m.Has("OnRenderImage")))
+                foreach (var mb in Live(camera.gameObject))
                     mb.Send("OnRenderImage", camera.targetTexture, null);
             Send("OnGUI");
         }

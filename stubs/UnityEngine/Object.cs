@@ -321,11 +321,6 @@ namespace UnityEngine
             Send("OnDisable");
         }
 
-        internal bool Has(string message)
-        {
-            return Find(GetType(), message) != null;
-        }
-
         internal object Send(string message, params object[] args)
         {
             var method = Find(GetType(), message);
