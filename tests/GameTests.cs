@@ -54,7 +54,7 @@ namespace Tests
         [Fact]
         public void ThePostLdSnakeWaitsForAKeyMovesAtOnceThenEveryStepAndJumpsOnFire1()
         {
-            using var game = new Game(Snake.SnakeType.PostLdVersion, new[] { "......", "......", "S...o." });
+            using var game = new Game(Snake.SnakeType.PostLdVersion, new[] { ".....#", "......", "S...o." });
             game.Intro();
             game.Run(1f);
             Assert.Equal(game.Scene.Cell('S'), game.Cell);
@@ -73,6 +73,14 @@ namespace Tests
             Assert.Equal(game.Scene.Cell(0, 4, 0), game.Cell);
             Assert.True(game.Play(() => game.Cell == game.Scene.Cell(0, 5, 0), seconds: 0.4f));
             Assert.DoesNotContain("Ko", game.Sounds);
+            game.Hold(0.05f, "Vertical");
+            Assert.True(game.Play(() => game.Sounds.Contains("Ko"), seconds: 0.4f));
+            Assert.True(game.Play(() => game.Cell == game.Scene.Cell('S'), seconds: 1.2f));
+            Host.SetAxis("Horizontal", 1);
+            Host.Step(0.001f); // a frame with no fixed step
+            game.Hold(0.05f, "Horizontal");
+            Assert.Equal(game.Scene.Cell(0, 1, 0), game.Cell);
+            Assert.True(game.Scene.CellUIs[2].transform.GetChild(2).gameObject.activeSelf);
         }
 
         [Fact]

@@ -241,6 +241,7 @@ namespace Assets.Scripts.Logic
             _rightReleased = true;
             _lastCell = null;
             _inAir = false;
+            _paused = true;
             _input.Clear();
             _isKo = false;
 
