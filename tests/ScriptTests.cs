@@ -122,6 +122,12 @@ namespace Tests
             Run(0.2f);
             Assert.True(done);
             Assert.Equal(new Vector3(5, 5, 5), shake.transform.position);
+            shake.Shake();
+            Host.Step(1 / 60f);
+            Assert.NotEqual(new Vector3(5, 5, 5), shake.transform.position);
+            shake.Shake();
+            Run(0.5f);
+            Assert.Equal(new Vector3(5, 5, 5), shake.transform.position);
         }
 
         [Fact]

@@ -14,6 +14,7 @@ namespace Assets.Scripts.Utility.Modifier
         private float _frequency;
 
         private TaskScheduler _taskScheduler;
+        private Vector3 _offset;
 
         private void Awake()
         {
@@ -23,7 +24,8 @@ namespace Assets.Scripts.Utility.Modifier
         public void Shake(float duration = -1f)
         {
             var actualDuration = duration < 0 ? _duration : duration;
-            var offset = transform.position;
+            var offset = _taskScheduler.NumberOfOpenTasks > 0 ? _offset : transform.position;
+            _offset = offset;
             _taskScheduler.Clear()
                 .Add(f =>
                 {
@@ -42,7 +44,8 @@ namespace Assets.Scripts.Utility.Modifier
         public void Shake(Action finalAction, float duration = -1f)
         {
             var actualDuration = duration < 0 ? _duration : duration;
-            var offset = transform.position;
+            var offset = _taskScheduler.NumberOfOpenTasks > 0 ? _offset : transform.position;
+            _offset = offset;
             _taskScheduler.Clear()
                 .Add(f =>
                 {
