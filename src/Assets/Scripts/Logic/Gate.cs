@@ -20,14 +20,14 @@ namespace Assets.Scripts.Logic
 				SoundManager.Instance.Play(SoundManager.SoundEffectName.Switch);
 				Snake.Instance.Pause();
 				var to = Vector3.zero;
-				foreach (var ToCell in ToCells)
+				foreach (var toCell in ToCells)
 				{
-					ToCell.CellType = GameFieldCell.GameFieldCellType.Wall;
-					to += ToCell.transform.position;
+					toCell.CellType = GameFieldCell.GameFieldCellType.Wall;
+					to += toCell.transform.position;
 				}
-				foreach (var FromCell in FromCells)
+				foreach (var fromCell in FromCells)
 				{
-					FromCell.CellType = GameFieldCell.GameFieldCellType.FreeSpace;
+					fromCell.CellType = GameFieldCell.GameFieldCellType.FreeSpace;
 				}
 				to = to / 4;
 				var from = transform.position;

@@ -21,11 +21,11 @@ namespace Assets.Scripts.Logic
 			};
 			foreach (var key in _keys)
 			{
-				key.Pressed += key1 =>
+				key.Pressed += pressedKey =>
 				{
-					if (!_input.Contains(key1))
+					if (!_input.Contains(pressedKey))
 					{
-						_input.Insert(0, key1);
+						_input.Insert(0, pressedKey);
 					}
 				};
 			}

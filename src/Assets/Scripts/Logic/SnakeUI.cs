@@ -46,11 +46,11 @@ namespace Assets.Scripts.Logic
                 if (_instance != null)
                     return _instance;
 
-                var go = FindObjectOfType<SnakeUI>() ??
-                         new GameObject(nameof(SnakeUI) + "(Singleton)").AddComponent<SnakeUI>();
+                var snakeUi = FindObjectOfType<SnakeUI>() ??
+                              new GameObject(nameof(SnakeUI) + "(Singleton)").AddComponent<SnakeUI>();
 
                 if (_instance == null)
-                    _instance = go;
+                    _instance = snakeUi;
 
                 return _instance;
             }

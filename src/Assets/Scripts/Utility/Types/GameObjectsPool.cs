@@ -23,14 +23,14 @@ public class GameObjectsPool<T> where T : MonoBehaviour
         _initialNumber = initialNumber;
         for (int i = 0; i < _initialNumber; i++)
         {
-            var temp = GameObject.Instantiate(_prefab);
-            var entry = temp.GetComponent<T>();
-            IPoolableGameObject<T> prentry = entry as IPoolableGameObject<T>;
-            prentry.SetPool(this);
-            temp.SetActive(false);
-            temp.name = temp.name.Replace("Clone", _idCounter.ToString(CultureInfo.InvariantCulture));
+            var instance = GameObject.Instantiate(_prefab);
+            var entry = instance.GetComponent<T>();
+            IPoolableGameObject<T> poolableEntry = entry as IPoolableGameObject<T>;
+            poolableEntry.SetPool(this);
+            instance.SetActive(false);
+            instance.name = instance.name.Replace("Clone", _idCounter.ToString(CultureInfo.InvariantCulture));
             _storedInstances.Add(entry);
-            Instantiated(prentry);
+            Instantiated(poolableEntry);
             _idCounter++;
         }
     }
@@ -50,29 +50,29 @@ public class GameObjectsPool<T> where T : MonoBehaviour
     public T Get()
     {
         T entry;
-        IPoolableGameObject<T> pentry;
-        GameObject temp;
+        IPoolableGameObject<T> poolableEntry;
+        GameObject instance;
         if (_storedInstances.Count > 0)
         {
             entry = _storedInstances[0];
             _storedInstances.RemoveAt(0);
-            pentry = entry as IPoolableGameObject<T>;
-            temp = entry.gameObject;
+            poolableEntry = entry as IPoolableGameObject<T>;
+            instance = entry.gameObject;
         }
         else
         {
-            temp = GameObject.Instantiate(_prefab);
-            entry = temp.GetComponent<T>();
-            pentry = entry as IPoolableGameObject<T>;
-            pentry.SetPool(this);
-            temp.name = temp.name.Replace("Clone", _idCounter.ToString(CultureInfo.InvariantCulture));
-            Instantiated(pentry);
+            instance = GameObject.Instantiate(_prefab);
+            entry = instance.GetComponent<T>();
+            poolableEntry = entry as IPoolableGameObject<T>;
+            poolableEntry.SetPool(this);
+            instance.name = instance.name.Replace("Clone", _idCounter.ToString(CultureInfo.InvariantCulture));
+            Instantiated(poolableEntry);
             _idCounter++;
         }
-        pentry.Init();
-        temp.SetActive(true);
+        poolableEntry.Init();
+        instance.SetActive(true);
         _usedInstances.Add(entry);
-        return pentry.Get;
+        return poolableEntry.Get;
     }
 
     public int StoredInstancesCount
