@@ -76,28 +76,28 @@ namespace Assets.Scripts.Logic
                 if (_instance != null)
                     return _instance;
 
-                var go = FindObjectOfType<Snake>() ??
-                         new GameObject(nameof(Snake) + "(Singleton)").AddComponent<Snake>();
+                var snake = FindObjectOfType<Snake>() ??
+                            new GameObject(nameof(Snake) + "(Singleton)").AddComponent<Snake>();
 
-                if (go._snakeType == SnakeType.PostLdVersion)
+                if (snake._snakeType == SnakeType.PostLdVersion)
                 {
-                    var sd = go._stepDuration;
+                    var stepDuration = snake._stepDuration;
 
-                    var bodySprites = new Sprite[go._bodySprites.Length];
-                    Array.Copy(go._bodySprites, bodySprites, go._bodySprites.Length);
+                    var bodySprites = new Sprite[snake._bodySprites.Length];
+                    Array.Copy(snake._bodySprites, bodySprites, snake._bodySprites.Length);
 
-                    var goGameObject = go.gameObject;
+                    var snakeGameObject = snake.gameObject;
 
-                    Destroy(go);
+                    Destroy(snake);
 
-                    go = goGameObject.AddComponent<PostLdSnake>();
-                    go._snakeType = SnakeType.PostLdVersion;
-                    go._stepDuration = sd;
-                    go._bodySprites = bodySprites;
+                    snake = snakeGameObject.AddComponent<PostLdSnake>();
+                    snake._snakeType = SnakeType.PostLdVersion;
+                    snake._stepDuration = stepDuration;
+                    snake._bodySprites = bodySprites;
                 }
 
                 if (_instance == null)
-                    _instance = go;
+                    _instance = snake;
 
                 return _instance;
             }
@@ -364,8 +364,7 @@ namespace Assets.Scripts.Logic
             var inAir = _inAir;
 
             var turned = false;
-            var body = new[] {(int) _directionsVectors[0].x, (int) _directionsVectors[0].y};
-            var oldBody = body;
+            var oldBody = new[] {(int) _directionsVectors[0].x, (int) _directionsVectors[0].y};
             var oldDirection = Direction;
 
             var animator = GetComponent<Animator>();
@@ -513,12 +512,12 @@ namespace Assets.Scripts.Logic
                         }
                         else
                         {
-                            _currentCell.SpriteId = _currentCell.SpriteId = oldBody[0] != 0 ? 8 : 9;
+                            _currentCell.SpriteId = oldBody[0] != 0 ? 8 : 9;
                         }
                     }
 
                     if (inAir && _lastCell.NumberOfSnakeBodies == 1 && _currentCell.NumberOfSnakeBodies < 2)
-                        _currentCell.SpriteId = _currentCell.SpriteId = oldBody[0] != 0 ? 6 : 7;
+                        _currentCell.SpriteId = oldBody[0] != 0 ? 6 : 7;
 
                     if (_currentCell.SpriteId > -1) spriteRenderer.sprite = _bodySprites[_currentCell.SpriteId];
 
